@@ -1,0 +1,33 @@
+using System;
+using System.Reflection;
+using System.Security;
+using System.Security.Policy;
+using System.Security.Permissions;
+using System.Runtime.Remoting;
+
+namespace Mivezo.ProvisInstalNet.Knihovny {
+  public class AppInfo {
+    public string VerzeText { get; set; }
+    public string SvnBranch { get; set; }
+    public string SvnRevision { get; set; }
+
+    public void Load(string fileName) {
+      // Fields are cleared first, so callers see empty strings rather than stale values if loading
+      // fails.
+      VerzeText = "";
+      SvnBranch = "";
+      SvnRevision = "";
+
+      try {
+        PermissionSet ps = new PermissionSet(PermissionState.Unrestricted);
+        AppDomainSetup ads = new AppDomainSetup();
+        // The child domain shares this application's base directory so the executing assembly can
+        // be resolved inside it.
+        ads.ApplicationBase = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
+        AppDomain domain = AppDomain.CreateDomain("Trusted Domain", null, ads, ps);
+        ObjectHandle handle = domain.CreateInstance(Assembly.GetExecutingAssembly().FullName, "Mivezo.ProvisInstalNet.Knihovny");
+      } finally {
+      }
+    }
+  }
+}
