@@ -89,7 +89,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
                 string md5 = Misc.MD5SumFile(zipFile);
                 using (ZipStorer zip = ZipStorer.Open(zipFile, FileAccess.Read))
                 {
-                    System.Collections.ObjectModel.ReadOnlyCollection<ZipStorer.ZipFileEntry> dir = zip.ReadCentralDir();
+                    List<ZipStorer.ZipFileEntry> dir = zip.ReadCentralDir();
                     foreach (ZipStorer.ZipFileEntry entry in dir)
                     {
                         // Only the APINFO.XML entry is read. A package without it gets no row at
