@@ -26,6 +26,8 @@ if [[ ! -s "$CERT" || ! -s "$KEY" ]]; then
 fi
 
 if command -v cert-sync >/dev/null; then
+    # cert-sync keeps an entry of the same subject from an earlier certificate; drop it first
+    rm -f "$HOME/.config/.mono/new-certs/Trust/$(openssl x509 -noout -subject_hash -in "$CERT").0"
     cert-sync --quiet --user "$CERT" || echo "warning: cert-sync failed; Mono may not trust $CERT" >&2
 else
     echo "warning: cert-sync not found (install mono-complete); Mono will not trust $CERT" >&2
