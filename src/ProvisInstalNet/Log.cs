@@ -92,6 +92,7 @@ namespace Mivezo.ProvisInstalNet
                     using (var f = new FileStream(soubor,
                         FileMode.OpenOrCreate, FileSystemRights.AppendData, FileShare.Write, msg.Length + 256, FileOptions.None))
                     {
+                        f.Seek(0, SeekOrigin.End);
                         using (var writer = new BinaryWriter(f))
                         {
                             var enc = encoding.GetBytes(msg);
