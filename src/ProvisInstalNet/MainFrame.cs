@@ -282,7 +282,8 @@ namespace Mivezo.ProvisInstalNet
                 if (vyber1.Provis.Checked || vyber1.VydejOnline.Checked || vyber1.ObjednavaciBox.Checked)
                     Pages.Add(konfigurace1);
                 Pages.Add(prubeh1);
-                StazeniInstalXml();
+                if (!StazeniInstalXml())
+                    return false;
                 Prekresli();
                 if ((Control.ModifierKeys & Keys.Control) != 0) {
                     licence1.Souhlas.Checked = true;
@@ -583,7 +584,8 @@ namespace Mivezo.ProvisInstalNet
         /// <summary>
         /// Stáhne (je-li třeba) a načte Instal.xml
         /// </summary>
-        private void StazeniInstalXml()
+        /// <returns>false, pokud uživatel další pokus o stažení odmítl</returns>
+        private bool StazeniInstalXml()
         {
             string fileName = Misc.AddArgv0Path(Cfg.InstalXml);
             InstalXmlTable = VytvorBalicek.VytvorXml();
@@ -604,10 +606,8 @@ namespace Mivezo.ProvisInstalNet
                         break;
                     } catch (Exception ex) {
                         DialogResult res = YesNo(ex, "Nelze stáhnout soubor {0} z internetu.\r\nPřejete si zopakovat pokus?", InstalXmlUrl);
-                        if (res != DialogResult.Yes) {
-                            oldPage--;
-                            return;
-                        }
+                        if (res != DialogResult.Yes)
+                            return false;
                     } finally {
                         Page = oldPage;
                         Prekresli();
@@ -620,6 +620,7 @@ namespace Mivezo.ProvisInstalNet
             } catch (Exception ex) {
                 Error(ex, "Nepodařilo se načíst obsah souboru {0}", Cfg.InstalXml);
             }
+            return true;
         }
 
         private void ZacatekKonfigurace()

@@ -2,6 +2,8 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Windows.Forms;
 using Mivezo.Provis.Knihovny;
 using Mivezo.ProvisInstalNet;
@@ -56,6 +58,37 @@ namespace ProvisInstalNet.Tests
             {
                 Program.Dir = null;
                 File.Delete(xml);
+            }
+        }
+
+        [Fact]
+        public void OdmitnutiOpakovaniStazeniNechaPruvodceNaVyberu()
+        {
+            // url.ini vedle programu ukazuje na port, kde nikdo neposlouchá
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            string ini = Misc.AddArgv0Path("url.ini");
+            File.WriteAllText(ini, "[Instal]\r\nUrl=http://127.0.0.1:" + port + "/NETCZ/\r\n");
+            // Obě otázky na opakování pokusu zodpoví Ne
+            Timer t = new Timer { Interval = 100 };
+            t.Tick += (s, e) => { foreach (Form f in Application.OpenForms.OfType<Form>().Where(f => f.Modal).ToList()) f.DialogResult = DialogResult.No; };
+            t.Start();
+            try
+            {
+                using (MainFrame mf = new MainFrame(true))
+                {
+                    mf.Show();
+                    Dalsi(mf);
+                    Assert.True(mf.vyber1.Visible);
+                    Assert.False(mf.licence1.Visible);
+                }
+            }
+            finally
+            {
+                t.Dispose();
+                File.Delete(ini);
             }
         }
 
