@@ -51,7 +51,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
         {
             // svn output is decoded with code page 852.
             string rad = Misc.POpen("svn", $"info \"{projDir}\"", encoding: Encoding.GetEncoding(852));
-            var lns = rad.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            var lns = rad.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var ln in lns)
             {
                 ZString.Split2(ln, ':', out string n, out string h);
