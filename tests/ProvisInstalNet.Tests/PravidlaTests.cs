@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Windows.Forms;
+using Mivezo.Provis.Formulare;
 using Mivezo.ProvisInstalNet;
 using Xunit;
 
@@ -54,6 +56,13 @@ namespace ProvisInstalNet.Tests
             z.Parse(new[] { "B", "4" });
             Assert.Equal("B 4", z.Format());
             Assert.True(z.Splnena(1000));
+        }
+
+        [Fact]
+        public void OpenFileDialogSPrazdnouCestouZustaneVychozi()
+        {
+            using (OpenFileDialog dlg = ZFileDlg.Open("Skripty|*.pvi", ""))
+                Assert.Equal("", dlg.FileName);
         }
     }
 }

@@ -46,8 +46,8 @@ namespace Mivezo.Provis.Formulare
 			OpenFileDialog dlg = new OpenFileDialog();
 			dlg.Filter = filter;
 
-			// Unlike Save, an empty string passes this check and goes on to GetDirectoryName.
-			if(dirOrFile != null)
+			// An empty or null path leaves the dialog at its default location.
+			if(!String.IsNullOrEmpty(dirOrFile))
 			{
 				if(System.IO.Directory.Exists(dirOrFile))
 				{

@@ -18,6 +18,7 @@ namespace Mivezo.Provis.Knihovny
             RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(key);
             if (rk == null) return null;
             object pv = rk.GetValue(name);
+            rk.Close();
             return (string)pv;
         }
 
@@ -50,6 +51,7 @@ namespace Mivezo.Provis.Knihovny
             RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(key);
             if (rk == null) return null;
             object pv = rk.GetValue(name);
+            rk.Close();
             return (string[])pv;
         }
 
@@ -67,6 +69,7 @@ namespace Mivezo.Provis.Knihovny
             RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(key);
             if (rk == null) return null;
             object pv = rk.GetValue(name);
+            rk.Close();
             // A missing value yields null; a value not stored as DWORD throws on the cast.
             return (int?)pv;
         }
@@ -84,6 +87,7 @@ namespace Mivezo.Provis.Knihovny
             // administrator rights.
             RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(key);
             rk.SetValue(name, value, RegistryValueKind.String);
+            rk.Close();
         }
 
 
@@ -100,6 +104,7 @@ namespace Mivezo.Provis.Knihovny
         {
             RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(key);
             rk.SetValue(name, value, RegistryValueKind.MultiString);
+            rk.Close();
         }
     }
 

@@ -58,7 +58,7 @@ namespace Mivezo.Provis.Knihovny
         }
 
         /// <summary>
-        /// Buffers the entire body in memory; the response itself is left open.
+        /// Buffers the entire body in memory and closes the response.
         /// </summary>
         public byte[] GetResponseBytes()
         {
@@ -67,6 +67,8 @@ namespace Mivezo.Provis.Knihovny
             {
                 receiveStream.CopyTo(ms);
                 byte[] bytes = ms.ToArray();
+                receiveStream.Close();
+                Response.Close();
 
                 return bytes;
             }

@@ -42,7 +42,7 @@ namespace Mivezo.Provis.Mail
                         // Each attachment stream is read whole into memory, so its length must be
                         // known and fit in an int.
                         at.obsah = new byte[p.ContentStream.Length];
-                        p.ContentStream.Read(at.obsah, 0, (int)at.obsah.Length);
+                        Precti(p.ContentStream, at.obsah);
                         prilohy.Add(at);
                     }
                     email.prilohy = prilohy.ToArray();
@@ -54,7 +54,7 @@ namespace Mivezo.Provis.Mail
                 if (email.html_pohledy == null) email.html_pohledy = new HtmlPohled[mail.AlternateViews.Count];
                     HtmlPohled hp = new HtmlPohled();
                     hp.obsah = new byte[av.ContentStream.Length];
-                    av.ContentStream.Read(hp.obsah, 0, (int)hp.obsah.Length);
+                    Precti(av.ContentStream, hp.obsah);
                     email.html_pohledy[x++] = hp;
 
                     int ii = 0;
@@ -66,7 +66,7 @@ namespace Mivezo.Provis.Mail
 
                         HtmlPriloha priloha = new HtmlPriloha();
                         priloha.data = new byte[lr.ContentStream.Length];
-                        lr.ContentStream.Read(priloha.data, 0, (int)lr.ContentStream.Length);
+                        Precti(lr.ContentStream, priloha.data);
                         priloha.content_type = lr.ContentType.ToString();
                         priloha.content_id = lr.ContentId;
                         hp.prilohy[ii++] = priloha;
@@ -77,5 +77,14 @@ namespace Mivezo.Provis.Mail
             }
         }
 
+        /// <summary>
+        /// Fills data from the start of the stream; Read may return fewer bytes than asked for.
+        /// </summary>
+        static void Precti(System.IO.Stream s, byte[] data)
+        {
+            s.Position = 0;
+            for (int n = 0, r = 1; n < data.Length && r > 0; n += r)
+                r = s.Read(data, n, data.Length - n);
+        }
     }
 }
