@@ -72,6 +72,7 @@ namespace Mivezo.ProvisInstalNet {
       }
 
       // Aktualizuji nainstalovane Objednaci boxy
+      Nainstalovano.Text = "";
       if (Directory.Exists(AdresarObjednaciBox.Text)) {
         try {
           List<string> L = new List<string>();
@@ -144,6 +145,8 @@ namespace Mivezo.ProvisInstalNet {
         if (Volno < Potreba) {
           Error.SetError(AdresarObjednaciBox, "Varování: Na disku zřejmě není dostatek místa pro instalaci a běh programu");
           AdresarObjednaciBox.Focus();
+        } else {
+          Error.SetError(AdresarObjednaciBox, null);
         }
       }
     }

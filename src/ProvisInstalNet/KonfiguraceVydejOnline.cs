@@ -74,6 +74,7 @@ namespace Mivezo.ProvisInstalNet {
 
 
       // Aktualizuji nainstalovane VydejOnliny
+      Nainstalovano.Text = "";
       if (Directory.Exists(AdresarVydejOnline.Text)) {
         try {
           List<string> L = new List<string>();
@@ -148,6 +149,8 @@ namespace Mivezo.ProvisInstalNet {
         if (Volno < Potreba) {
           Error.SetError(AdresarVydejOnline, "Varování: Na disku zřejmě není dostatek místa pro instalaci a běh programu");
           AdresarVydejOnline.Focus();
+        } else {
+          Error.SetError(AdresarVydejOnline, null);
         }
       }
     }

@@ -95,7 +95,7 @@ namespace Mivezo.ProvisInstalNet
             Mail.Size = new Size(155, 16);
             Mail.TabIndex = 2;
             Mail.TabStop = true;
-            Mail.Text = "mailto://info@vendor.example";
+            Mail.Text = "mailto:info@vendor.example";
             Mail.LinkClicked += linkLabel2_LinkClicked;
 
             TextLicence.Location = new Point(19, 37);

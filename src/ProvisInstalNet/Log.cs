@@ -147,7 +147,7 @@ namespace Mivezo.ProvisInstalNet
                     }
                     // With FileName set this Print tries the file again; a second failure is
                     // swallowed because NelzeSoubor is already true.
-                    Print("CHYBA " + msg);
+                    Print("CHYBA {0}", msg);
 
                     MessageBox.Show(msg,
                         "Instalátor ProVISu",

@@ -517,7 +517,7 @@ namespace Mivezo.ProvisInstalNet
             if (ex != null)
                 text += "\r\n\r\nPodrobnosti o chybě: " + ex.Message + " (" + ex.GetType().Name + ")";
             DialogResult res = MessageBox.Show(text, "Instalátor ProVISu", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
-            Log.Print("YesNo: " + text + " = " + res.ToString());
+            Log.Print("YesNo: {0} = {1}", text, res);
             return res;
         }
 
@@ -530,14 +530,14 @@ namespace Mivezo.ProvisInstalNet
             if (ex != null)
                 text += "\r\n\r\nPodrobnosti o chybě: " + ex.Message + " (" + ex.GetType().Name + ")";
             DialogResult res = MessageBox.Show(text, "Instalátor ProVISu", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2);
-            Log.Print("YesNO: " + text + " = " + res.ToString());
+            Log.Print("YesNO: {0} = {1}", text, res);
             return res;
         }
 
         public static DialogResult Info(string format, params object[] args)
         {
             string text = string.Format(format, args);
-            Log.Print("INFO: " + text);
+            Log.Print("INFO: {0}", text);
             return MessageBox.Show(text, "Instalátor ProVISu", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         }
 
@@ -546,7 +546,7 @@ namespace Mivezo.ProvisInstalNet
             string text = string.Format(format, args);
             if (ex != null)
                 text += "\r\n\r\nPodrobnosti o chybě: " + ex.Message + " (" + ex.GetType().Name + ")";
-            Log.Print("ERROR: " + text);
+            Log.Print("ERROR: {0}", text);
             return MessageBox.Show(text, "Instalátor ProVISu", MessageBoxButtons.OK, MessageBoxIcon.Hand);
         }
 
@@ -973,6 +973,7 @@ namespace Mivezo.ProvisInstalNet
                             UvolniSoubor(dll);
                         } catch (Exception ex) {
                             Error(ex, "Nelze uvolnit soubor {0}.\r\nUkončete programy, které ho používají a opakujte instalaci.", dll);
+                            return false;
                         }
                     }
                     if (File.Exists(dll))
@@ -1429,7 +1430,7 @@ namespace Mivezo.ProvisInstalNet
             string s = Registr.CtiLmStr(RegKey, "AdresarVydejOnline");
             if (s != null && Directory.Exists(s))
                 b = true;
-            string exe = s != null ? Path.Combine(s, "OBJ-WIN.exe") : null;
+            string exe = s != null ? Path.Combine(s, "VYD-WIN.exe") : null;
             if (!File.Exists(exe))
                 b = false;
             if (b)
@@ -1741,7 +1742,7 @@ namespace Mivezo.ProvisInstalNet
             string instance = vyber1.Instance.Text;
             string instanceArg = "\"" + instance.Replace("\"", "") + "\"";
             Log.Print("***\r\n\r\n");
-            Log.Print("Instalace SQL serveru 2019, instance=" + instance);
+            Log.Print("Instalace SQL serveru 2019, instance={0}", instance);
             string exe = "?";
             string args = "";
             string tempDir = "";
@@ -1767,6 +1768,8 @@ namespace Mivezo.ProvisInstalNet
                     akce = " /ACTION=UPGRADE /INSTANCENAME=" + instanceArg;
                     ver = VerzeInstance(instance);
                 }
+                else
+                    return;
             }
 
             if (ver == null || ver.Major < 15) {
@@ -1852,8 +1855,8 @@ namespace Mivezo.ProvisInstalNet
                 }
             }
 
-            if (ver != null && ver.Build < 4261) {
-                Log.Print("*** ver != null && ver.Build < 4261");
+            if (ver != null && ver.Major == 15 && ver.Build < 4261) {
+                Log.Print("*** ver != null && ver.Major == 15 && ver.Build < 4261");
                 for (;;) {
                     try {
                         Stahni(Cfg.SqlServer2019CU, false);
@@ -1917,6 +1920,7 @@ namespace Mivezo.ProvisInstalNet
         {
             Log.Print("Instalace Management Studia");
             string exe = "?";
+            bool dobehlSql = DobehlSql;
             DobehlSql = false;
             prubeh1.progressBar1.Value = 0;
             prubeh1.label1.Text = "Instaluji Management Studio 18";
@@ -1973,7 +1977,7 @@ namespace Mivezo.ProvisInstalNet
             }
             prubeh1.label1.Text = "";
             DoEvents();
-            DobehlSql = true;
+            DobehlSql = dobehlSql;
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Mivezo.Provis.Formulare;
 using Mivezo.ProvisInstalNet;
+using Mivezo.ProvisInstalNet.Knihovny;
 using Xunit;
 
 namespace ProvisInstalNet.Tests
@@ -63,6 +64,14 @@ namespace ProvisInstalNet.Tests
         {
             using (OpenFileDialog dlg = ZFileDlg.Open("Skripty|*.pvi", ""))
                 Assert.Equal("", dlg.FileName);
+        }
+
+        [Fact]
+        public void AppInfoLoadVytvoriInstanciVDomene()
+        {
+            AppInfo ai = new AppInfo();
+            ai.Load(typeof(AppInfo).Assembly.Location);
+            Assert.Equal("", ai.VerzeText);
         }
     }
 }

@@ -39,6 +39,7 @@ namespace ProvisInstalNet.Tests
                     Dalsi(mf);
                     Assert.True(mf.licence1.Visible);
                     Assert.False(string.IsNullOrEmpty(mf.licence1.TextLicence.Text));
+                    Assert.Equal("mailto:info@vendor.example", ((LinkLabel)mf.licence1.Controls.Find("Mail", false).Single()).Links[0].LinkData);
                     mf.licence1.Souhlas.Checked = true;
                     Dalsi(mf);
                     Konfigurace k = mf.konfigurace1;

@@ -43,6 +43,23 @@ namespace ProvisInstalNet.Tests
         }
 
         [Fact]
+        public void KatalogBezSlozkyVAktualnimAdresari()
+        {
+            string bal = Path.GetDirectoryName(Pomoc.VytvorBalicek(Pomoc.NovyAdresar()));
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = bal;
+            try
+            {
+                new VytvorInstalXml("Instal.xml").DoIt(new Vystup());
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
+            Assert.Equal("S100.ZIP", Nacti(VytvorBalicek.VytvorXml(), Path.Combine(bal, "Instal.xml")).Rows[0]["Soubor"]);
+        }
+
+        [Fact]
         public void NezmenenySouborSeZnovuNepocita()
         {
             string dir = Pomoc.NovyAdresar();

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using Mivezo.ProvisInstalNet.VytvorInstalaci;
 using Xunit;
 
@@ -71,6 +73,24 @@ namespace ProvisInstalNet.Tests
             Assert.Contains("Nelze stáhnout instal.xml", v.Text);
             Assert.Equal("aaa", File.ReadAllText(Path.Combine(verze, "Bin", "a.txt")));
             Assert.False(File.Exists(Path.Combine(verze, "Bin", "placeholder")));
+        }
+
+        [Fact]
+        public void NeuspesnyFtpUploadJeChyba()
+        {
+            string dir = Pomoc.NovyAdresar();
+            new VytvorSup(Sup(dir), false, null, null, false, false).DoIt(new Vystup());
+            // Na portu neposlouchá žádný FTP server
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            string sup = Pomoc.Skript(dir, "Upload.sup",
+                "UploadFtp ftp://127.0.0.1:" + port + "/upload/",
+                "Target \"" + Path.Combine(dir, "out") + "\"",
+                "Upload \"$(TARGET)/*.ZIP\"");
+
+            Assert.ThrowsAny<WebException>(() => new VytvorSup(sup, true, "u", "p", false, false).DoIt(new Vystup()));
         }
     }
 }

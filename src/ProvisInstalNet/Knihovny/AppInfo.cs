@@ -18,15 +18,17 @@ namespace Mivezo.ProvisInstalNet.Knihovny {
       SvnBranch = "";
       SvnRevision = "";
 
+      AppDomain domain = null;
       try {
         PermissionSet ps = new PermissionSet(PermissionState.Unrestricted);
         AppDomainSetup ads = new AppDomainSetup();
         // The child domain shares this application's base directory so the executing assembly can
         // be resolved inside it.
         ads.ApplicationBase = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
-        AppDomain domain = AppDomain.CreateDomain("Trusted Domain", null, ads, ps);
-        ObjectHandle handle = domain.CreateInstance(Assembly.GetExecutingAssembly().FullName, "Mivezo.ProvisInstalNet.Knihovny");
+        domain = AppDomain.CreateDomain("Trusted Domain", null, ads, ps);
+        ObjectHandle handle = domain.CreateInstance(Assembly.GetExecutingAssembly().FullName, typeof(AppInfo).FullName);
       } finally {
+        if (domain != null) AppDomain.Unload(domain);
       }
     }
   }

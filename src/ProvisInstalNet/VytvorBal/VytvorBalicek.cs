@@ -47,7 +47,9 @@ namespace Mivezo.ProvisInstalNet.VytvorBal
         public void Error(string fmt, params object[] args)
         {
             // Every script error is thrown, so the first bad line stops the whole build. The
-            // return statements after Error calls are never reached.
+            // return statements after Error calls are never reached. An archive begun by OUTPATH
+            // is closed first, so its file is not left open.
+            if (Zip != null) Zip.Close();
             throw new Exception("Chyba na řádku " + Radek.ToString() + ": " + String.Format(fmt, args));
         }
 
@@ -201,7 +203,7 @@ namespace Mivezo.ProvisInstalNet.VytvorBal
                         else
                             break;
                     }
-                    // If every argument was a switch, i equals args.Count and indexing throws.
+                    if (i == args.Count) { Error("Příkaz File vyžaduje jméno souboru"); return; }
                     CmdFile(args[i], recursive, exc);
                     break;
 
@@ -371,6 +373,7 @@ namespace Mivezo.ProvisInstalNet.VytvorBal
             }
             ZipFileName = Path.Combine(BaseDir, path);
             ZipFileName = Path.GetFullPath(ZipFileName);
+            if (Zip != null) Zip.Close();
             Zip = ZipStorer.Create(ZipFileName, "Balicek Provisu " + Path.GetFileNameWithoutExtension(ZipFileName));
         }
 

@@ -102,20 +102,27 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
             // ProgressForm.Close.
             ProgressForm.Shown += ProgressForm_Shown;
             ProgressForm.ShowDialog();
+            ProgressForm.Dispose();
         }
         private void ProgressForm_Shown(object sender, EventArgs e)
         {
             var dirs = Directory.GetDirectories(SolutionDir)
                 .Where(d => Path.GetFileName(d) != ".svn" && Path.GetFileName(d) != "balicky").ToArray();
             // The solution folder and every subfolder except .svn and balicky are updated in one
-            // svn call. A nonzero exit stops everything before the build.
+            // svn call. A nonzero exit stops everything before the build and is reported here.
             string arg = "update . " + String.Join(" ", dirs.Select(d => "\"" + d + "\""));
             var psi = new ProcessStartInfo("svn", arg);
             psi.WorkingDirectory = SolutionDir;
-            Process p = Process.Start(psi);
-            p.WaitForExit();
-            if (p.ExitCode != 0)
-                throw new Exception($"Chyba {p.ExitCode} při svn {arg}");
+            using (Process p = Process.Start(psi))
+            {
+                p.WaitForExit();
+                if (p.ExitCode != 0)
+                {
+                    ProgressForm.Close();
+                    MessageBox.Show($"Chyba {p.ExitCode} při svn {arg}", "NSI");
+                    return;
+                }
+            }
 
             // This package step runs before msbuild, unlike the later ones.
             string path = Path.Combine(SolutionDir, ICDNet ? "CDNet.sup" : "Ukazka.sup");
@@ -123,6 +130,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
             Form f = new VytvorInstalForm(akce, !NoClose.Checked);
             f.Text = "Meziverze " + path;
             f.ShowDialog();
+            f.Dispose();
 
             // Rebuild is always false here, so /t:Rebuild is never added.
             bool Rebuild = false;
@@ -144,10 +152,16 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
                 msBuild = "cmd.exe";
             }
             psi = new ProcessStartInfo(msBuild, arg);
-            p = Process.Start(psi);
-            p.WaitForExit();
-            if (p.ExitCode != 0)
-                throw new Exception($"Chyba {p.ExitCode} při msbuild");
+            using (Process p = Process.Start(psi))
+            {
+                p.WaitForExit();
+                if (p.ExitCode != 0)
+                {
+                    ProgressForm.Close();
+                    MessageBox.Show($"Chyba {p.ExitCode} při msbuild", "NSI");
+                    return;
+                }
+            }
 
             // Relative paths resolve against the current directory, which is SolutionDir.
             Misc.MkdirP("balicky");
@@ -157,6 +171,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
             f = new VytvorInstalForm(akce, !NoClose.Checked);
             f.Text = "Vytvoření " + path;
             f.ShowDialog();
+            f.Dispose();
 
             if (ICDNet)
             {
@@ -165,6 +180,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
                 f = new VytvorInstalForm(akce, !NoClose.Checked);
                 f.Text = "Vytvoření " + path;
                 f.ShowDialog();
+                f.Dispose();
             }
 
             // path is Ukazka.sup in test mode and CDnet.sup in production mode, so only the last
@@ -173,6 +189,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
             f = new VytvorInstalForm(akce, !NoClose.Checked);
             f.Text = "Upload " + path;
             f.ShowDialog();
+            f.Dispose();
 
             ProgressForm.Close();
             MessageBox.Show("Instalačka vytvořena", "NSI");

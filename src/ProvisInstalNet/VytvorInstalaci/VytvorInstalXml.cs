@@ -47,7 +47,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
             Output = output;
             // The catalogue's own folder is the folder that is scanned for packages and extra
             // files.
-            string adresar = Path.GetDirectoryName(InstalXml);
+            string adresar = Path.GetDirectoryName(Path.GetFullPath(InstalXml));
             adresar = Path.GetFullPath(adresar);
             // Projít všechny ZIP soubory.
             string[] zips = System.IO.Directory.GetFiles(adresar, "*.ZIP",

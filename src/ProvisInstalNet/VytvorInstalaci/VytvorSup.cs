@@ -43,6 +43,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
         private string MailBody = "";
 
         bool Bezi = false;
+        Exception ChybaUploadu;
         int Radek;
         private bool Upload;
         private bool Mail;
@@ -569,6 +570,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
                                 Application.DoEvents();
                                 Thread.Sleep(200);
                             }
+                            if (ChybaUploadu != null) throw ChybaUploadu;
                         }
                     }
                 }
@@ -599,6 +601,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
 
         void client_UploadFileCompleted(object sender, UploadFileCompletedEventArgs e)
         {
+            ChybaUploadu = e.Error;
             Bezi = false;
         }
 
