@@ -8,7 +8,7 @@ using System.Security.Cryptography;
 namespace Mivezo.ProvisInstalNet.VytvorHelpy
 {
     /// <summary>
-    /// Struktura pro uchování poøadí .htm souborù v úloze na tvorbu nápovìdy CHM.
+    /// Struktura pro uchování pořadí .htm souborů v úloze na tvorbu nápovědy CHM.
     /// </summary>
     public class HtmlFile
     {
@@ -51,23 +51,23 @@ namespace Mivezo.ProvisInstalNet.VytvorHelpy
         }
     }
     /// <summary>
-    /// Vytvoøí kompletní nápovìdu ve formátu chm.
+    /// Vytvoří kompletní nápovědu ve formátu chm.
     /// </summary>
     public class VytvorHelp : IAkce
     {
         private string Adresar;
         private string ProjectName;
         /// <summary>
-        /// Obsahuje postupnì všechny nalezené htm soubory. 
+        /// Obsahuje postupně všechny nalezené htm soubory. 
         /// </summary>
         private List<HtmlFile> HtmlSoubory;
         private IOutput Output;
         private string Hhcexe;
 
         /// <summary>
-        /// Konstruktor vyžadující z vnìjšku jediný parametr.
+        /// Konstruktor vyžadující z vnějšku jediný parametr.
         /// </summary>
-        /// <param name="adresar">Kompletní cesta do adresáøe pro tvorbu instalace.</param>
+        /// <param name="adresar">Kompletní cesta do adresáře pro tvorbu instalace.</param>
         public VytvorHelp(string adresar)
         {
             Adresar = adresar;
@@ -75,7 +75,7 @@ namespace Mivezo.ProvisInstalNet.VytvorHelpy
         }
 
         /// <summary>
-        /// Zajišuje vlastní tvorbu CHM.
+        /// Zajišťuje vlastní tvorbu CHM.
         /// </summary>
         /// <param name="output">Objekt pro ukládání protokolu.</param>
         public void DoIt(IOutput output)
@@ -101,7 +101,7 @@ namespace Mivezo.ProvisInstalNet.VytvorHelpy
         }
 
         /// <summary>
-        /// Prochází vnitøek zadaného adresáøe a všecny htm soubory ukládá v pevném poøadí
+        /// Prochází vnitřek zadaného adresáře a všechny htm soubory ukládá v pevném pořadí
         /// do struktury HtmlSoubory.
         /// </summary>
         /// <param name="cesta">Relativní nebo plná cesta k prohledávanému objektu.</param>
@@ -120,7 +120,7 @@ namespace Mivezo.ProvisInstalNet.VytvorHelpy
                 }
             }
 
-            // Získat podadresáøe a zpracovat je
+            // Získat podadresáře a zpracovat je
             string[] dirs = Directory.GetDirectories(cesta);
             foreach (string dir in dirs)
             {
@@ -187,7 +187,7 @@ namespace Mivezo.ProvisInstalNet.VytvorHelpy
             Output.Print("   hotovo\r\n");
         }
 
-        //Vytvoøí obsah CHM
+        //Vytvoří obsah CHM
         //Metoda vytvoří soubor s obsahem CHM Contents.hhc v adresáři nápovědy.
         public void VytvorHhc()
         {

@@ -11,8 +11,8 @@ using System.Xml;
 namespace Mivezo.ProvisInstalNet.VytvorInstalaci
 {
     /// <summary>
-    /// Vytvÿe XML soubor obsahující informace o distribuci programu ProMIVEZO 
-    /// (o složkách a souborech seøazených v rùzných balíèích).
+    /// Vytvoří XML soubor obsahující informace o distribuci programu ProMIVEZO 
+    /// (o složkách a souborech seřazených v různých balíčcích).
     /// </summary>
     public class VytvorInstalXml : IAkce
     {
@@ -20,15 +20,15 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
         private string InstalXml;
 
         /// <summary>
-        /// Konstruktor s jedním parametrem nutným pro další bìh.
+        /// Konstruktor s jedním parametrem nutným pro další běh.
         /// </summary>
-        /// <param name="instalXml">Relativní cesta k tvoøenému XML souboru.</param>
+        /// <param name="instalXml">Relativní cesta k tvořenému XML souboru.</param>
         public VytvorInstalXml(string instalXml)
         {
             InstalXml = instalXml;
         }
         /// <summary>
-        /// Metoda provádí vlastní práci pøi tvoøení XML souboru.
+        /// Metoda provádí vlastní práci při tvoření XML souboru.
         /// </summary>
         /// <param name="output">Objekt pro ukládání protokolu.</param>
         public void DoIt(IOutput output)
@@ -132,7 +132,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
                 }
             }
 
-            //Zpracujeme ostatní soubory (typicky instalaèní soubory a složenky)
+            //Zpracujeme ostatní soubory (typicky instalační soubory a složenky)
             List<string> souborList = new List<string>();
             // The order of the extra files is all EXE files, then PEM files, then SLOZENKY.ZIP.
             // This order is also their order in the output.
