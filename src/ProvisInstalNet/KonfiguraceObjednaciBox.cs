@@ -117,7 +117,7 @@ namespace Mivezo.ProvisInstalNet {
       AdresarObjednaciBox_Leave(null, null);
     }
 
-    private void Konfigurace_Enter(object sender, EventArgs e) {
+    private void KonfiguraceObjednaciBox_Enter(object sender, EventArgs e) {
       MainFrame.MF.AktualizujNext();
     }
 
@@ -128,10 +128,9 @@ namespace Mivezo.ProvisInstalNet {
         Potreba = 0;
         // The prefix is everything before the last '-'. Aplikacni must contain '-', or Substring
         // gets -1 and throws.
-        string Tenanat = MainFrame.MF.Reg.Aplikacni.Substring(0, MainFrame.MF.Reg.Aplikacni.LastIndexOf('-'));
-        Balicek[] B = MainFrame.MF.InstalovaneBalicky(Tenanat);
-        foreach (Balicek b in B) {
-          Potreba += (long)b.VelSkut;
+        string ac = MainFrame.MF.Reg.Aplikacni.Substring(0, MainFrame.MF.Reg.Aplikacni.LastIndexOf('-'));
+        foreach (Balicek b in MainFrame.MF.InstalovaneBalicky(ac)) {
+          Potreba += b.VelSkut;
         }
 
         // Adds about 11% plus 10,000,000 bytes, so 90,000,000 becomes 100,000,000 and then
@@ -326,7 +325,7 @@ namespace Mivezo.ProvisInstalNet {
       Margin = new Padding(4);
       Name = "KonfiguraceObjednaciBox";
       Size = new System.Drawing.Size(388, 469);
-      Enter += new EventHandler(Konfigurace_Enter);
+      Enter += new EventHandler(KonfiguraceObjednaciBox_Enter);
       ((System.ComponentModel.ISupportInitialize)Error).EndInit();
       ResumeLayout(false);
       PerformLayout();

@@ -120,7 +120,7 @@ namespace Mivezo.ProvisInstalNet {
       AdresarVydejOnline_Leave(null, null);
     }
 
-    private void Konfigurace_Enter(object sender, EventArgs e) {
+    private void KonfiguraceVydejOnline_Enter(object sender, EventArgs e) {
       MainFrame.MF.AktualizujNext();
     }
 
@@ -132,10 +132,9 @@ namespace Mivezo.ProvisInstalNet {
         Potreba = 0;
         // The prefix is everything before the last '-'. Aplikacni must contain '-', or Substring
         // gets -1 and throws.
-        string Tenanat = MainFrame.MF.Reg.Aplikacni.Substring(0, MainFrame.MF.Reg.Aplikacni.LastIndexOf('-'));
-        Balicek[] B = MainFrame.MF.InstalovaneBalicky(Tenanat);
-        foreach (Balicek b in B) {
-          Potreba += (long)b.VelSkut;
+        string ac = MainFrame.MF.Reg.Aplikacni.Substring(0, MainFrame.MF.Reg.Aplikacni.LastIndexOf('-'));
+        foreach (Balicek b in MainFrame.MF.InstalovaneBalicky(ac)) {
+          Potreba += b.VelSkut;
         }
 
         // Adds about 11% plus 10,000,000 bytes, so 45,000,000 becomes 50,000,000 and then
@@ -331,7 +330,7 @@ namespace Mivezo.ProvisInstalNet {
       Margin = new Padding(4);
       Name = "KonfiguraceVydejOnline";
       Size = new System.Drawing.Size(388, 469);
-      Enter += new EventHandler(Konfigurace_Enter);
+      Enter += new EventHandler(KonfiguraceVydejOnline_Enter);
       ((System.ComponentModel.ISupportInitialize)Error).EndInit();
       ResumeLayout(false);
       PerformLayout();

@@ -35,7 +35,7 @@ namespace Mivezo.ProvisInstalNet
             Mail.Links.Add(0, Mail.Text.Length, Mail.Text);
         }
 
-        private void linkLabel1_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void Web_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             // On .NET Framework UseShellExecute defaults to true, so the URL or mailto text opens
             // in the default browser or mail program.
@@ -43,7 +43,7 @@ namespace Mivezo.ProvisInstalNet
             System.Diagnostics.Process.Start(ps);
         }
 
-        private void linkLabel2_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void Mail_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             var ps = new System.Diagnostics.ProcessStartInfo(e.Link.LinkData.ToString());
             System.Diagnostics.Process.Start(ps);
@@ -85,7 +85,7 @@ namespace Mivezo.ProvisInstalNet
             Web.TabIndex = 1;
             Web.TabStop = true;
             Web.Text = "http://www.vendor.example";
-            Web.LinkClicked += linkLabel1_LinkClicked;
+            Web.LinkClicked += Web_LinkClicked;
 
             Mail.AutoSize = true;
             Mail.Font = new Font("Microsoft Sans Serif", 9.75f, FontStyle.Regular, GraphicsUnit.Point, (byte)238);
@@ -96,7 +96,7 @@ namespace Mivezo.ProvisInstalNet
             Mail.TabIndex = 2;
             Mail.TabStop = true;
             Mail.Text = "mailto:info@vendor.example";
-            Mail.LinkClicked += linkLabel2_LinkClicked;
+            Mail.LinkClicked += Mail_LinkClicked;
 
             TextLicence.Location = new Point(19, 37);
             TextLicence.Margin = new Padding(4);

@@ -85,7 +85,7 @@ namespace Mivezo.ProvisInstalNet
             const int pokusu = 4;
             // The counter runs 1..3, so at most three attempts are made despite the constant being
             // 4.
-            for (int nasmrti = 1; nasmrti < pokusu; nasmrti++)
+            for (int pokus = 1; pokus < pokusu; pokus++)
             {
                 try
                 {
@@ -105,7 +105,7 @@ namespace Mivezo.ProvisInstalNet
                 catch (IOException x)
                 {
                     // On the last attempt any IOException is rethrown without checking for a lock.
-                    if (nasmrti + 1 == pokusu) throw;
+                    if (pokus + 1 == pokusu) throw;
 
                     // code 32 - lock violation
                     int code = Marshal.GetHRForException(x);
@@ -115,7 +115,7 @@ namespace Mivezo.ProvisInstalNet
                     {
                         // Delay doubles per attempt: 200 ms after the first failure, 400 ms after
                         // the second.
-                        Thread.Sleep(100 * (1<<nasmrti));
+                        Thread.Sleep(100 * (1<<pokus));
                         continue;
                     }
 

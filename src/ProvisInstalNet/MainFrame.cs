@@ -83,7 +83,7 @@ namespace Mivezo.ProvisInstalNet
 
         public bool DobehlProvis = false;
         public bool DobehlSql = false;
-        public bool VynutitZastupnceObjednaciBox = false;
+        public bool VynutitZastupceObjednaciBox = false;
 
         /// <summary>
         /// Probíhá obsluha událostí v okně?
@@ -407,7 +407,7 @@ namespace Mivezo.ProvisInstalNet
                     }
                     if (vyber1.VydejOnline.Checked)
                         InstalaceZastupceVydejOnlinePlocha(false);
-                    if (vyber1.ObjednavaciBox.Checked || VynutitZastupnceObjednaciBox)
+                    if (vyber1.ObjednavaciBox.Checked || VynutitZastupceObjednaciBox)
                         InstalaceZastupceObjednaciBoxPlocha(false);
                 }
                 if (vyber1.Provis.Checked && JeStravneVAC()) {
@@ -1499,7 +1499,7 @@ namespace Mivezo.ProvisInstalNet
         /// <summary>
         /// Je instalován Objednací box (Objednávání-Win)?
         /// </summary>
-        public bool JeinstalovanObjednaciBox()
+        public bool JeInstalovanObjednaciBox()
         {
             bool b = false;
             string s = Registr.CtiLmStr(RegKey, "AdresarObjednaciBox");

@@ -17,15 +17,13 @@ namespace Mivezo.Provis.Mail
         /// </summary>
         public void Send(MailMessage mail)
         {
-            string to = mail.To.ToString();
-            
             EndpointAddress adr = new EndpointAddress("https://mailservice.example/WSMail/WSMail.svc");
             // Transport security means the endpoint must be reached over HTTPS.
             System.ServiceModel.Channels.Binding bind = new BasicHttpBinding(BasicHttpSecurityMode.Transport);
 
             using (WSMailClient client = new WSMailClient(bind, adr))
             {
-                PrihlasovaciUdaje log = new PrihlasovaciUdaje() { login = "<LOGIN>", heslo = "<PASSWORD>" };
+                PrihlasovaciUdaje udaje = new PrihlasovaciUdaje() { login = "<LOGIN>", heslo = "<PASSWORD>" };
                 Email email = new Email();
                 email.odesilatel = mail.From.ToString();
                 email.adresat = mail.To.ToString();
@@ -72,7 +70,7 @@ namespace Mivezo.Provis.Mail
                         hp.prilohy[ii++] = priloha;
                     }
                 }
-                EmailovyPozadavek pozadavek = new EmailovyPozadavek() { prihlasovaci_udaje = log, email = email };
+                EmailovyPozadavek pozadavek = new EmailovyPozadavek() { prihlasovaci_udaje = udaje, email = email };
                 client.PosliEmail(pozadavek);
             }
         }

@@ -16,10 +16,10 @@ namespace Mivezo.ProvisInstalNet.Knihovny {
     /// unchanged.
     /// </summary>
     protected override WebRequest GetWebRequest(Uri address) {
-      WebRequest FtpWebRequest = base.GetWebRequest(address);
-      if (FtpWebRequest is FtpWebRequest)
-        (FtpWebRequest as FtpWebRequest).UsePassive = false;
-      return FtpWebRequest;
+      WebRequest request = base.GetWebRequest(address);
+      if (request is FtpWebRequest)
+        ((FtpWebRequest)request).UsePassive = false;
+      return request;
     }
 
     /// <summary>
@@ -48,10 +48,10 @@ namespace Mivezo.ProvisInstalNet.Knihovny {
       WebRequest request = GetWebRequest(address);
       request.Method = "MDTM";
       using (FtpWebResponse response = (FtpWebResponse)request.GetResponse()) {
-        using (TextReader touri = new StringReader(response.StatusDescription)) {
+        using (TextReader reader = new StringReader(response.StatusDescription)) {
           // The reply starts with a three-digit code and a space, e.g. "213 20240105143000", so
           // the first four characters are dropped.
-          string line = touri.ReadLine().Substring(4);
+          string line = reader.ReadLine().Substring(4);
           DateTime dt = DateTime.ParseExact(line, "yyyyMMddHHmmss", CultureInfo.InvariantCulture.DateTimeFormat);
           // The timestamp is treated as UTC and converted to local time.
           DateTime fileDate = DateTime.SpecifyKind(dt, DateTimeKind.Utc).ToLocalTime();

@@ -50,7 +50,7 @@ namespace Mivezo.ProvisInstalNet.VytvorBal
             // return statements after Error calls are never reached. An archive begun by OUTPATH
             // is closed first, so its file is not left open.
             if (Zip != null) Zip.Close();
-            throw new Exception("Chyba na řádku " + Radek.ToString() + ": " + String.Format(fmt, args));
+            throw new Exception("Chyba na řádku " + Radek + ": " + String.Format(fmt, args));
         }
 
         /// <summary>
@@ -437,7 +437,7 @@ namespace Mivezo.ProvisInstalNet.VytvorBal
         {
             path = Path.Combine(BaseDir, path);
             path = Path.GetFullPath(path);
-            Mivezo.ProvisInstalNet.VytvorHelpy.VytvorHelp vh = new VytvorHelpy.VytvorHelp(path);
+            VytvorHelpy.VytvorHelp vh = new VytvorHelpy.VytvorHelp(path);
             vh.DoIt(Output);
         }
 
@@ -477,8 +477,8 @@ namespace Mivezo.ProvisInstalNet.VytvorBal
             // zapíšu do adresáře, kde je zip soubor pro distribuci
             string XmlFileName = Path.Combine(Path.GetDirectoryName(ZipFileName), "Instal.Xml");
 
-            Mivezo.ProvisInstalNet.VytvorInstalaci.VytvorInstalXml vh = new VytvorInstalaci.VytvorInstalXml(XmlFileName);
-            vh.DoIt(Output);
+            VytvorInstalaci.VytvorInstalXml vx = new VytvorInstalaci.VytvorInstalXml(XmlFileName);
+            vx.DoIt(Output);
         }
     }
 }

@@ -175,11 +175,11 @@ namespace Mivezo.ProvisInstalNet.VytvorHelpy
                        , "Index.hhk"
                        ));
 
-                foreach (HtmlFile path2 in HtmlSoubory)
+                foreach (HtmlFile hf in HtmlSoubory)
                 {
                     // Full paths are written, so the project does not depend on the working
                     // directory of hhc.exe.
-                    w.WriteLine(path2.FileName);
+                    w.WriteLine(hf.FileName);
                 }
 
                 w.Write("\r\n[INFOTYPES]\r\n\r\n");
@@ -230,16 +230,15 @@ namespace Mivezo.ProvisInstalNet.VytvorHelpy
         {
             string path = Path.Combine(Adresar, "Project.hhp");
             // Configure the process using the StartInfo properties.
-            ProcessStartInfo sPi;
-            sPi = new ProcessStartInfo(Hhcexe, path);
-            sPi.UseShellExecute = false;
-            sPi.CreateNoWindow = true;
+            ProcessStartInfo psi = new ProcessStartInfo(Hhcexe, path);
+            psi.UseShellExecute = false;
+            psi.CreateNoWindow = true;
             // Output is redirected so that the compiler log goes into the protocol instead of a
             // console window.
-            sPi.RedirectStandardOutput = true;
+            psi.RedirectStandardOutput = true;
             using (Process p = new Process())
             {
-                p.StartInfo = sPi;
+                p.StartInfo = psi;
                 p.Start();
                 // Standard output is read to the end before WaitForExit. Otherwise a full output
                 // buffer could block the child process while this process waits for it forever.

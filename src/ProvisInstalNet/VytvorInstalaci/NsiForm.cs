@@ -69,17 +69,17 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
             }
         }
 
-        private bool ICDNet = false;
+        private bool JeCDNet = false;
 
         private void BUkazka_Click(object sender, EventArgs e)
         {
-            ICDNet = false;
+            JeCDNet = false;
             VytvorInst();
         }
 
         private void BInstal_Click(object sender, EventArgs e)
         {
-            ICDNet = true;
+            JeCDNet = true;
             VytvorInst();
         }
 
@@ -125,7 +125,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
             }
 
             // This package step runs before msbuild, unlike the later ones.
-            string path = Path.Combine(SolutionDir, ICDNet ? "CDNet.sup" : "Ukazka.sup");
+            string path = Path.Combine(SolutionDir, JeCDNet ? "CDNet.sup" : "Ukazka.sup");
             IAkce akce = new VytvorSup(path, false, null, null, false, true);
             Form f = new VytvorInstalForm(akce, !NoClose.Checked);
             f.Text = "Meziverze " + path;
@@ -139,9 +139,9 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
                 @"Microsoft.NET\Framework\v4.0.30319\msbuild.exe");
 
             string toolsDir = Environment.GetEnvironmentVariable("PROGRAMFILES(X86)");
-            string sDKDir = Path.Combine(toolsDir, @"Microsoft SDKs\Windows\v10.0A\bin\NETFX 4.8.1 Tools");
+            string sdkDir = Path.Combine(toolsDir, @"Microsoft SDKs\Windows\v10.0A\bin\NETFX 4.8.1 Tools");
             // An empty PostBuildEvent disables the projects' post-build steps.
-            arg = "\"" + Sln + "\" /p:WarningLevel=0 /p:Configuration=Debug /p:TargetFrameworkSDKToolsDirectory=\"" + sDKDir + "\" /p:PostBuildEvent=";
+            arg = "\"" + Sln + "\" /p:WarningLevel=0 /p:Configuration=Debug /p:TargetFrameworkSDKToolsDirectory=\"" + sdkDir + "\" /p:PostBuildEvent=";
             if (Rebuild)
                 arg += " /t:Rebuild";
             // cmd /k keeps the console open, so WaitForExit waits until the user closes it, and
@@ -173,7 +173,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
             f.ShowDialog();
             f.Dispose();
 
-            if (ICDNet)
+            if (JeCDNet)
             {
                 path = Path.Combine(SolutionDir, "CDnet.sup");
                 akce = new VytvorSup(path, false, null, null, false, false);

@@ -36,12 +36,12 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
             // The existing catalogue serves as a cache. Both tables are filled from it so that
             // unchanged files need not be hashed again. If the file is absent, both tables stay
             // empty and every file is processed in full.
-            DataTable ctab = VytvorBalicek.VytvorExtra();
-            DataTable btab = VytvorBalicek.VytvorXml();
+            DataTable puvodniExtra = VytvorBalicek.VytvorExtra();
+            DataTable puvodniBalicky = VytvorBalicek.VytvorXml();
             if (File.Exists(InstalXml))
             {
-                ctab.ReadXml(InstalXml);
-                btab.ReadXml(InstalXml);
+                puvodniExtra.ReadXml(InstalXml);
+                puvodniBalicky.ReadXml(InstalXml);
             }
 
             Output = output;
@@ -53,7 +53,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
             string[] zips = System.IO.Directory.GetFiles(adresar, "*.ZIP",
                     System.IO.SearchOption.TopDirectoryOnly);
 
-            DataTable atab = VytvorBalicek.VytvorXml();
+            DataTable balicky = VytvorBalicek.VytvorXml();
             foreach (string zipFile in zips)
             {
                 // SLOZENKY.ZIP is not treated as a package. It is listed below with the extra
@@ -61,11 +61,11 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
                 if (System.IO.Path.GetFileName(zipFile).ToUpper() == "SLOZENKY.ZIP") continue;
                 Output.Print("Balíček {0}", zipFile);
                 FileInfo fi = new FileInfo(zipFile);
-                if (btab != null)
+                if (puvodniBalicky != null)
                 {
                     // File names are compared case-insensitively through ToUpper, so a cached
                     // "Abc.zip" matches "ABC.ZIP".
-                    DataRow br = (from r in btab.Rows.Cast<DataRow>()
+                    DataRow br = (from r in puvodniBalicky.Rows.Cast<DataRow>()
                                   where r.Field<string>("Soubor").ToUpper() ==
                                         System.IO.Path.GetFileName(zipFile).ToUpper()
                                   select r).FirstOrDefault();
@@ -75,14 +75,14 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
                     if (br != null && br["Zapis"] is DateTime && (DateTime)br["Zapis"] == fi.LastWriteTime)
                     {
 
-                        DataRow rr = atab.NewRow();
-                        foreach (DataColumn col in atab.Columns)
+                        DataRow rr = balicky.NewRow();
+                        foreach (DataColumn col in balicky.Columns)
                         {
                             // The cached and new tables both come from VytvorXml and therefore
                             // share their columns, so copying by name covers every column.
                             rr[col.ColumnName] = br[col.ColumnName];
                         }
-                        atab.Rows.Add(rr);
+                        balicky.Rows.Add(rr);
                         continue;
                     }
                 }
@@ -101,8 +101,8 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
                         tab.ReadXml(tempFileName);
                         foreach (DataRow row in tab.Rows)
                         {
-                            DataRow rr = atab.NewRow();
-                            foreach (DataColumn c in atab.Columns)
+                            DataRow rr = balicky.NewRow();
+                            foreach (DataColumn c in balicky.Columns)
                             {
                                 // Columns that APINFO.XML does not contain stay empty in the row.
                                 if (tab.Columns[c.ColumnName] == null)
@@ -120,7 +120,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
                             rr["Velikost"] =  fi.Length;
                             rr["Md5Sum"] = md5;
                             rr["Zapis"] = fi.LastWriteTime;
-                            atab.Rows.Add(rr);
+                            balicky.Rows.Add(rr);
                             // Only the first row of APINFO.XML is used for each package.
                             break;
                         }
@@ -140,15 +140,15 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
             souborList.AddRange(Directory.GetFiles(adresar, "*.PEM", SearchOption.TopDirectoryOnly));
             souborList.AddRange(Directory.GetFiles(adresar, "SLOZENKY.ZIP", SearchOption.TopDirectoryOnly));
 
-            DataTable stab = VytvorBalicek.VytvorExtra();
+            DataTable extra = VytvorBalicek.VytvorExtra();
             foreach (string exSoubor in souborList)
             {
                 Output.Print("Extra soubor {0}", exSoubor);
                 FileInfo fi = new FileInfo(exSoubor);
-                DataRow rr = stab.NewRow();
-                if (ctab != null)
+                DataRow rr = extra.NewRow();
+                if (puvodniExtra != null)
                 {
-                    DataRow r = (from rw in ctab.Rows.Cast<DataRow>()
+                    DataRow r = (from rw in puvodniExtra.Rows.Cast<DataRow>()
                                  where rw.Field<string>("Soubor").ToUpper() ==
                                      System.IO.Path.GetFileName(exSoubor).ToUpper()
                                  select rw).FirstOrDefault();
@@ -161,7 +161,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
                         rr["Velikost"] = r["Velikost"];
                         rr["Md5Sum"] = r["Md5Sum"];
                         rr["Zapis"] = r["Zapis"];
-                        stab.Rows.Add(rr);
+                        extra.Rows.Add(rr);
                         continue;
                     }
                 }
@@ -170,7 +170,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
                 rr["Velikost"] = fi.Length;
                 rr["Md5Sum"] = md5;
                 rr["Zapis"] = fi.LastWriteTime;
-                stab.Rows.Add(rr);
+                extra.Rows.Add(rr);
             }
 
             Output.Print("");
@@ -189,8 +189,8 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
 
             // The DataSet element becomes the XML root. Each table is written as repeated elements
             // named after its table.
-            ds.Tables.Add(atab);
-            ds.Tables.Add(stab);
+            ds.Tables.Add(balicky);
+            ds.Tables.Add(extra);
             // This overwrites the catalogue that was read as the cache above, so the reading must
             // come first.
             using (XmlWriter writer = XmlWriter.Create(InstalXml, ss))

@@ -484,7 +484,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
                     {
                         client.Credentials = new NetworkCredential(User, Pass);
                         string ins = UploadFtp;
-                        ins = Path.Combine(ins, Path.GetFileName("instal.xml"));
+                        ins = Path.Combine(ins, "instal.xml");
                         ins = ins.Replace("\\", "/");
                         Output.Print("GET {0}", ins);
                         Byte[] insXml = client.DownloadData(new Uri(ins));
@@ -541,10 +541,10 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
                     DataRow row = GetRow(Path.GetFileName(file));
                     if (row != null)
                     {
-                        string md52 = (string)row["Md5Sum"];
+                        string md5Serveru = (string)row["Md5Sum"];
                         // This is an exact, case-sensitive string comparison. A file with no
                         // server row is always uploaded.
-                        if (md5 == md52)
+                        if (md5 == md5Serveru)
                         {
                             Output.Print("FTP   '{0}' stejný MD5", file);
                             stejnyMd5 = true;
@@ -587,11 +587,11 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
                             List<ZipStorer.ZipFileEntry> entries = s.ReadCentralDir();
                             foreach (ZipStorer.ZipFileEntry ze in entries)
                             {
-                                string out1 = Path.Combine(UploadVerze, ze.FilenameInZip);
+                                string cil = Path.Combine(UploadVerze, ze.FilenameInZip);
                                 // Archive entries named placeholder are not extracted.
-                                if (Path.GetFileName(out1) == "placeholder") continue;
-                                out1 = Path.GetFullPath(out1);
-                                s.ExtractFile(ze, out1);
+                                if (Path.GetFileName(cil) == "placeholder") continue;
+                                cil = Path.GetFullPath(cil);
+                                s.ExtractFile(ze, cil);
                             }
                         }
                     }
