@@ -62,12 +62,12 @@ namespace Mivezo.ProvisInstalNet {
 
       // The folder may not exist yet, so on failure free space is measured on its drive root.
       try {
-        Volno = (long)Misc.VolneMisto(Adresar.Text);
+        Volno = Misc.VolneMisto(Adresar.Text);
         VolnoDir = Adresar.Text;
         VolneMisto.Text = Misc.FormatBytes(Volno);
       } catch {
         try {
-          Volno = (long)Misc.VolneMisto(Path.GetPathRoot(Adresar.Text));
+          Volno = Misc.VolneMisto(Path.GetPathRoot(Adresar.Text));
           VolnoDir = Path.GetPathRoot(Adresar.Text);
           VolneMisto.Text = Misc.FormatBytes(Volno);
         } catch {

@@ -35,8 +35,7 @@ namespace Mivezo.ProvisInstalNet {
       // A non-empty Program.DirObjednaciBox overrides the registry. Otherwise the stored registry
       // value is used, or the default folder when that is empty.
       if (string.IsNullOrEmpty(Program.DirObjednaciBox)) {
-        string s = "";
-        s = Registr.CtiLmStr(MainFrame.RegKey, "AdresarObjednaciBox");
+        string s = Registr.CtiLmStr(MainFrame.RegKey, "AdresarObjednaciBox");
         AdresarObjednaciBox.Text = string.IsNullOrEmpty(s) ? @"C:\Mivezo\ObjednaciBox" : s;
       } else {
         AdresarObjednaciBox.Text = Program.DirObjednaciBox;
@@ -57,12 +56,12 @@ namespace Mivezo.ProvisInstalNet {
       // The folder may not exist yet, so on failure free space is measured on its drive root. If
       // that fails too, Volno is 0. VolnoDir records which path was measured, for the log.
       try {
-        Volno = (long)Misc.VolneMisto(AdresarObjednaciBox.Text);
+        Volno = Misc.VolneMisto(AdresarObjednaciBox.Text);
         VolnoDir = AdresarObjednaciBox.Text;
         VolneMisto.Text = Misc.FormatBytes(Volno);
       } catch {
         try {
-          Volno = (long)Misc.VolneMisto(Path.GetPathRoot(AdresarObjednaciBox.Text));
+          Volno = Misc.VolneMisto(Path.GetPathRoot(AdresarObjednaciBox.Text));
           VolnoDir = Path.GetPathRoot(AdresarObjednaciBox.Text);
           VolneMisto.Text = Misc.FormatBytes(Volno);
         } catch {
@@ -76,11 +75,7 @@ namespace Mivezo.ProvisInstalNet {
       if (Directory.Exists(AdresarObjednaciBox.Text)) {
         try {
           List<string> L = new List<string>();
-          List<string> Ff = new List<string>();
-
-          Ff.AddRange(Directory.EnumerateFiles(AdresarObjednaciBox.Text, "OBJ-WIN.exe", SearchOption.TopDirectoryOnly));
-
-          foreach (string f in Ff) {
+          foreach (string f in Directory.EnumerateFiles(AdresarObjednaciBox.Text, "OBJ-WIN.exe", SearchOption.TopDirectoryOnly)) {
             string m = ZString.Up1(Path.GetFileNameWithoutExtension(f));
             try {
               System.Diagnostics.FileVersionInfo Ver = System.Diagnostics.FileVersionInfo.GetVersionInfo(f);

@@ -35,8 +35,7 @@ namespace Mivezo.ProvisInstalNet {
       // A non-empty Program.DirVydejOnline overrides the registry. Otherwise the stored registry
       // value is used, or the default folder when that is empty.
       if (string.IsNullOrEmpty(Program.DirVydejOnline)) {
-        string s = "";
-        s = Registr.CtiLmStr(MainFrame.RegKey, "AdresarVydejOnline");
+        string s = Registr.CtiLmStr(MainFrame.RegKey, "AdresarVydejOnline");
         AdresarVydejOnline.Text = string.IsNullOrEmpty(s) ? @"C:\Mivezo\VydejOnline" : s;
       } else {
         AdresarVydejOnline.Text = Program.DirVydejOnline;
@@ -58,12 +57,12 @@ namespace Mivezo.ProvisInstalNet {
       // The folder may not exist yet, so on failure free space is measured on its drive root. If
       // that fails too, Volno is 0. VolnoDir records which path was measured, for the log.
       try {
-        Volno = (long)Misc.VolneMisto(AdresarVydejOnline.Text);
+        Volno = Misc.VolneMisto(AdresarVydejOnline.Text);
         VolnoDir = AdresarVydejOnline.Text;
         VolneMisto.Text = Misc.FormatBytes(Volno);
       } catch {
         try {
-          Volno = (long)Misc.VolneMisto(Path.GetPathRoot(AdresarVydejOnline.Text));
+          Volno = Misc.VolneMisto(Path.GetPathRoot(AdresarVydejOnline.Text));
           VolnoDir = Path.GetPathRoot(AdresarVydejOnline.Text);
           VolneMisto.Text = Misc.FormatBytes(Volno);
         } catch {
@@ -78,18 +77,14 @@ namespace Mivezo.ProvisInstalNet {
       if (Directory.Exists(AdresarVydejOnline.Text)) {
         try {
           List<string> L = new List<string>();
-          List<string> Ff = new List<string>();
-
-          Ff.AddRange(Directory.EnumerateFiles(AdresarVydejOnline.Text, "VYD-WIN.exe", SearchOption.TopDirectoryOnly));
-
-          foreach (string f in Ff) {
+          foreach (string f in Directory.EnumerateFiles(AdresarVydejOnline.Text, "VYD-WIN.exe", SearchOption.TopDirectoryOnly)) {
             string m = ZString.Up1(Path.GetFileNameWithoutExtension(f));
             try {
               System.Diagnostics.FileVersionInfo Ver = System.Diagnostics.FileVersionInfo.GetVersionInfo(f);
               string Nfo = string.Format("{0}: {1}.{2:D2}", Ver.ProductName, Ver.FileMajorPart, Ver.FileMinorPart);
               // The build part becomes a letter suffix: file version 2.1.1 shows as "2.01a". Build
               // 0 adds nothing.
-              if (Ver.FileBuildPart > 0) Nfo += ((char)('a' + Ver.FileBuildPart - 1)).ToString();
+              if (Ver.FileBuildPart > 0) Nfo += (char)('a' + Ver.FileBuildPart - 1);
               Nfo += string.Format(" ({0:d.M.yyyy})", ProvisInstalNet.GetLinkerTime(f, null));
 
               L.Add(Nfo);

@@ -170,21 +170,17 @@ namespace Mivezo.ProvisInstalNet
             base.OnShown(e);
             FocusPage(Pages[Page]);
             TopMost = false;
-            decimal version = Environment.OSVersion.Version.Major + (decimal)0.1 * Environment.OSVersion.Version.Minor;
+            decimal version = Environment.OSVersion.Version.Major + 0.1m * Environment.OSVersion.Version.Minor;
             Log.Print("Verze OS {0} - {1}", version.ToString(CultureInfo.InvariantCulture), Environment.OSVersion.ToString());
-            if (version < (decimal)6.1) {
+            if (version < 6.1m) {
                 Error(null, "Tento operační systém není podporovaný ({0}).", version.ToString(CultureInfo.InvariantCulture));
                 Environment.Exit(1);
             }
-            if (version == (decimal)6.1) {
+            if (version == 6.1m) {
                 int servicePack = 0;
                 Match m = Regex.Match(Environment.OSVersion.ServicePack, "[0-9]+");
-                if (m.Success) {
-                    var x = 0;
-                    if (int.TryParse(m.Value, out x)) {
-                        servicePack = x;
-                    }
-                }
+                if (m.Success)
+                    int.TryParse(m.Value, out servicePack);
                 if (servicePack < 1) {
                     Error(null, "U Windows 7 je vyžadován Service Pack 1.");
                     Environment.Exit(1);
@@ -565,7 +561,7 @@ namespace Mivezo.ProvisInstalNet
                         var info = new ProvisInstalNet();
                         ZString.AppendFormatNl(sb, "Verze: {0}", info.VerzeText);
                         ZString.AppendFormatNl(sb, "Exe:   {0}", Misc.GetArgv0());
-                        ZString.AppendFormatNl(sb, "Param: {0}", (object)Program.Args);
+                        ZString.AppendFormatNl(sb, "Param: {0}", Program.Args);
                         ZString.AppendFormatNl(sb, "Adr.:  {0}", Directory.GetCurrentDirectory());
                         ZString.AppendFormatNl(sb, "SVN:   {0} {1}", info.SvnBranch, info.SvnRevision);
                         ZString.AppendFormatNl(sb, "Log:   {0}", Log.FileName);

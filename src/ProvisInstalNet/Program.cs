@@ -224,7 +224,7 @@ namespace Mivezo.ProvisInstalNet
         {
             StringBuilder sb = new StringBuilder();
             // BreakException shows only its message, with no stack trace or error heading.
-            if(ex is Mivezo.ProvisInstalNet.Knihovny.BreakException)
+            if(ex is BreakException)
             {
                 sb.Append(ex.Message);
             }

@@ -26,11 +26,7 @@ namespace Mivezo.ProvisInstalNet
         {
             get 
             {
-                System.Reflection.Assembly a = System.Reflection.Assembly.GetAssembly(GetType());
-
-                FileVersionInfo info = FileVersionInfo.GetVersionInfo(a.Location);
-
-                return info;
+                return FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetAssembly(GetType()).Location);
             }
         }
 
@@ -74,12 +70,10 @@ namespace Mivezo.ProvisInstalNet
         {
             try
             {
-                var filePath = fileName;
-
                 byte[] buffer = new byte[2048];
 
-                using (var stream = new System.IO.FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
-                    stream.Read(buffer, 0, 2048);
+                using (var stream = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                    stream.Read(buffer, 0, buffer.Length);
 
                 // Offset 60 of the DOS header holds the position of the PE signature. The 4-byte
                 // time stamp sits 8 bytes past it, after the signature and the machine and
@@ -95,9 +89,7 @@ namespace Mivezo.ProvisInstalNet
 
                 // A null target means the result is in local time.
                 var tz = target ?? TimeZoneInfo.Local;
-                var localTime = TimeZoneInfo.ConvertTimeFromUtc(linkTimeUtc, tz);
-
-                return localTime;
+                return TimeZoneInfo.ConvertTimeFromUtc(linkTimeUtc, tz);
             }
             catch 
             {
@@ -118,8 +110,7 @@ namespace Mivezo.ProvisInstalNet
         {
             // The fixed pattern gives day-first output such as "05.03.2024 14:07:09". The date
             // separator follows the current culture.
-            string s = dt.ToString("dd.MM.yyyy HH:mm:ss");
-            return s;
+            return dt.ToString("dd.MM.yyyy HH:mm:ss");
         }
     }
 

@@ -64,7 +64,7 @@ namespace Mivezo.Provis.Knihovny
                 StringBuilder temp = new StringBuilder(255);
                 // The buffer holds 255 characters including the terminator, so longer values come
                 // back cut short.
-                int i = GetPrivateProfileString(section, key, defValue, temp, 255, FileName);
+                GetPrivateProfileString(section, key, defValue, temp, 255, FileName);
                 return temp.ToString();
             }
             catch
@@ -89,10 +89,9 @@ namespace Mivezo.Provis.Knihovny
         {
             try
             {
-                int defValue2 = defValue ? 1 : 0;
                 // Any nonzero number reads as true, so values other than the 1 and 0 that Uloz
                 // writes still count as yes.
-                return GetPrivateProfileInt(section, key, defValue2, FileName) == 0 ? false : true;
+                return GetPrivateProfileInt(section, key, defValue ? 1 : 0, FileName) != 0;
             }
             catch
             {

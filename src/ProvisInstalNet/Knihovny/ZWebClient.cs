@@ -54,8 +54,7 @@ namespace Mivezo.ProvisInstalNet.Knihovny {
           string line = reader.ReadLine().Substring(4);
           DateTime dt = DateTime.ParseExact(line, "yyyyMMddHHmmss", CultureInfo.InvariantCulture.DateTimeFormat);
           // The timestamp is treated as UTC and converted to local time.
-          DateTime fileDate = DateTime.SpecifyKind(dt, DateTimeKind.Utc).ToLocalTime();
-          return fileDate;
+          return DateTime.SpecifyKind(dt, DateTimeKind.Utc).ToLocalTime();
         }
       }
     }

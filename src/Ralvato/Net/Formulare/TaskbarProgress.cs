@@ -7,17 +7,17 @@ namespace Ralvato.Net.Formulare
 {
     public static partial class TaskbarProgress
     {
-        private static TaskbarProgress.ITaskbarList3 taskbarInstance;
+        private static ITaskbarList3 taskbarInstance;
         private static bool taskbarSupported;
 
         /// <summary>
         /// Applies to the currently active form only; if no form of this application has focus the
         /// call is silently ignored.
         /// </summary>
-        public static void SetState(TaskbarProgress.TaskbarStates taskbarState)
+        public static void SetState(TaskbarStates taskbarState)
         {
-            if (!TaskbarProgress.taskbarSupported) return;
-            if (TaskbarProgress.taskbarInstance == null) return;
+            if (!taskbarSupported) return;
+            if (taskbarInstance == null) return;
             Form activeForm = Form.ActiveForm;
             if (activeForm == null) return;
             try
@@ -28,12 +28,12 @@ namespace Ralvato.Net.Formulare
                 {
                     activeForm.Invoke(new MethodInvoker(() =>
                     {
-                        TaskbarProgress.taskbarInstance.SetProgressState(activeForm.Handle, taskbarState);
+                        taskbarInstance.SetProgressState(activeForm.Handle, taskbarState);
                     }));
                 }
                 else
                 {
-                    TaskbarProgress.taskbarInstance.SetProgressState(activeForm.Handle, taskbarState);
+                    taskbarInstance.SetProgressState(activeForm.Handle, taskbarState);
                 }
             }
             catch
@@ -42,8 +42,8 @@ namespace Ralvato.Net.Formulare
 
         public static void SetValue(double progressValue, double progressMax)
         {
-            if (!TaskbarProgress.taskbarSupported) return;
-            if (TaskbarProgress.taskbarInstance == null) return;
+            if (!taskbarSupported) return;
+            if (taskbarInstance == null) return;
             Form activeForm = Form.ActiveForm;
             if (activeForm == null) return;
             try
@@ -53,15 +53,15 @@ namespace Ralvato.Net.Formulare
                     activeForm.Invoke(new MethodInvoker(() =>
                     {
                         // Example: progressValue 512.7 and progressMax 1024.0 become 512 of 1024.
-                        TaskbarProgress.taskbarInstance.SetProgressValue(activeForm.Handle, (ulong)progressValue, (ulong)progressMax);
+                        taskbarInstance.SetProgressValue(activeForm.Handle, (ulong)progressValue, (ulong)progressMax);
                     }));
                 }
                 else
                 {
-                    TaskbarProgress.taskbarInstance.SetProgressValue(activeForm.Handle, (ulong)progressValue, (ulong)progressMax);
+                    taskbarInstance.SetProgressValue(activeForm.Handle, (ulong)progressValue, (ulong)progressMax);
                 }
                 // A zero value clears the taskbar indicator instead of showing an empty bar.
-                if (progressValue == 0.0) TaskbarProgress.SetState(TaskbarProgress.TaskbarStates.NoProgress);
+                if (progressValue == 0.0) SetState(TaskbarStates.NoProgress);
             }
             catch
             { }
@@ -77,10 +77,10 @@ namespace Ralvato.Net.Formulare
             {
                 case ProgressBarStyle.Blocks:
                 case ProgressBarStyle.Continuous:
-                    TaskbarProgress.SetState(TaskbarProgress.TaskbarStates.Normal);
+                    SetState(TaskbarStates.Normal);
                     break;
                 case ProgressBarStyle.Marquee:
-                    TaskbarProgress.SetState(TaskbarProgress.TaskbarStates.Indeterminate);
+                    SetState(TaskbarStates.Indeterminate);
                     break;
             }
         }
@@ -91,12 +91,12 @@ namespace Ralvato.Net.Formulare
         /// </summary>
         static TaskbarProgress()
         {
-            TaskbarProgress.taskbarSupported = Environment.OSVersion.Version >= new Version(6, 1);
+            taskbarSupported = Environment.OSVersion.Version >= new Version(6, 1);
             try
             {
-                if (!TaskbarProgress.taskbarSupported)
+                if (!taskbarSupported)
                     return;
-                TaskbarProgress.taskbarInstance = (TaskbarProgress.ITaskbarList3)new TaskbarProgress.TaskbarInstance();
+                taskbarInstance = (ITaskbarList3)new TaskbarInstance();
             }
             catch
             { }
@@ -138,7 +138,7 @@ namespace Ralvato.Net.Formulare
             void SetProgressValue(IntPtr hwnd, ulong ullCompleted, ulong ullTotal);
 
             [MethodImpl(MethodImplOptions.PreserveSig)]
-            void SetProgressState(IntPtr hwnd, TaskbarProgress.TaskbarStates state);
+            void SetProgressState(IntPtr hwnd, TaskbarStates state);
         }
 
         /// <summary>
