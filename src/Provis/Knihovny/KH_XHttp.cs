@@ -82,25 +82,25 @@ namespace Mivezo.Provis.Knihovny
         /// <summary>
         /// Streams the body to the file in 4 KB blocks while advancing the progress bar.
         /// </summary>
-        public void SaveResponse(Prubeh prubeh1, string fileName)
+        public void SaveResponse(Prubeh prubeh, string fileName)
         {
             byte[] buffer = new byte[4096];
-            using (Stream file = Response.GetResponseStream())
+            using (Stream stream = Response.GetResponseStream())
             {
                 using (FileStream fs = new FileStream(fileName, FileMode.Create))
                 {
                     int rb, tb = 0;
                     while (true)
                     {
-                        rb = file.Read(buffer, 0, buffer.GetLength(0));
+                        rb = stream.Read(buffer, 0, buffer.Length);
                         if (rb > 0)
                         {
                             fs.Write(buffer, 0, rb);
                             tb += rb;
                             // The maximum grows when more bytes arrive than expected, so assigning
                             // Value never exceeds the range.
-                            if (tb > prubeh1.progressBar1.Maximum) prubeh1.progressBar1.Maximum = tb;
-                            prubeh1.progressBar1.Value = tb;
+                            if (tb > prubeh.progressBar1.Maximum) prubeh.progressBar1.Maximum = tb;
+                            prubeh.progressBar1.Value = tb;
                             // Lets the window repaint and respond during the download loop on the
                             // UI thread.
                             MainFrame.MF.DoEvents();
@@ -108,7 +108,7 @@ namespace Mivezo.Provis.Knihovny
                         else break;
                     }
                     fs.Close();
-                    file.Close();
+                    stream.Close();
                     Response.Close();
                 }
             }
