@@ -1,6 +1,6 @@
 #!/bin/bash
 # Starts the HTTPS stand-in for the WSMail mail web service (https://mailservice.example/WSMail/WSMail.svc)
-# on port 443 so the program's "release mail" job works on this machine. Run as root. Idempotent.
+# on port 443 so the program can send its release mail on this machine. Run as root. Idempotent.
 #   - creates a self-signed cert/key for mailservice.example here if missing
 #   - trusts it for Mono (cert-sync --user, i.e. for the user running this script)
 #   - maps mailservice.example to 127.0.0.1 in /etc/hosts if not mapped yet

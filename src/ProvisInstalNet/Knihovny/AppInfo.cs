@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Security;
 using System.Security.Policy;
 using System.Security.Permissions;
-using System.Runtime.Remoting;
 
 namespace Mivezo.ProvisInstalNet.Knihovny {
   public class AppInfo {
@@ -26,7 +25,7 @@ namespace Mivezo.ProvisInstalNet.Knihovny {
         // be resolved inside it.
         ads.ApplicationBase = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
         domain = AppDomain.CreateDomain("Trusted Domain", null, ads, ps);
-        ObjectHandle handle = domain.CreateInstance(Assembly.GetExecutingAssembly().FullName, typeof(AppInfo).FullName);
+        domain.CreateInstance(Assembly.GetExecutingAssembly().FullName, typeof(AppInfo).FullName);
       } finally {
         if (domain != null) AppDomain.Unload(domain);
       }

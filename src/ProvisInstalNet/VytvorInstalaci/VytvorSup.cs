@@ -522,9 +522,9 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
                 }
                 if (!String.IsNullOrEmpty(UploadFtp))
                 {
-                    string ins = UploadFtp;
-                    ins = Path.Combine(ins, Path.GetFileName(file));
-                    ins = ins.Replace("\\", "/");
+                    string url = UploadFtp;
+                    url = Path.Combine(url, Path.GetFileName(file));
+                    url = url.Replace("\\", "/");
                     string md5;
                     DataRow localRow = GetLocalRow(Path.GetFileName(file));
                     // The checksum recorded in the local manifest is preferred, so the file is
@@ -554,7 +554,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
                     }
                     if (!stejnyMd5)
                     {
-                        Output.Print("FTP   '{0}' → '{1}'", file, ins);
+                        Output.Print("FTP   '{0}' → '{1}'", file, url);
                         using (ZWebClient client = new ZWebClient())
                         {
                             client.Credentials = new NetworkCredential(User, Pass);
@@ -564,7 +564,7 @@ namespace Mivezo.ProvisInstalNet.VytvorInstalaci
                             // cannot clear it first. The loop pumps window messages, which keeps
                             // the progress events and UI alive while it waits.
                             this.Bezi = true;
-                            client.UploadFileAsync(new Uri(ins), "STOR", file);
+                            client.UploadFileAsync(new Uri(url), "STOR", file);
                             while (Bezi)
                             {
                                 Application.DoEvents();
