@@ -67,8 +67,7 @@ namespace Mivezo.Provis.Formulare
 
         public static FolderBrowserDialog Directory()
         {
-            FolderBrowserDialog dlg = new FolderBrowserDialog();
-            return dlg;
+            return new FolderBrowserDialog();
         }
 	}	//--- konec třídy
 
